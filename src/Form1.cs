@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Net;
+using System.Configuration;
 
 namespace updater
 {
@@ -40,7 +41,7 @@ namespace updater
             ServicePointManager.Expect100Continue = true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            wc.DownloadFileAsync(new Uri("https://updates.example/AppsUpdate/main/Release.exe"), "Amouzesh_Update.exe");
+            wc.DownloadFileAsync(new Uri(ConfigurationManager.AppSettings["UpdateUrl"] + "Release.exe"), "Amouzesh_Update.exe");
         }
 
         //@ File download completed.
@@ -128,7 +129,7 @@ namespace updater
             ServicePointManager.Expect100Continue = true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            wUpdate.DownloadFile("https://updates.example/AppsUpdate/main/AmUp", "VerInfo.txt");
+            wUpdate.DownloadFile(ConfigurationManager.AppSettings["UpdateUrl"] + "AmUp", "VerInfo.txt");
 
             FileInfo fiVerTxt = new FileInfo("VerInfo.txt");
 
@@ -179,7 +180,7 @@ namespace updater
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 txtLog.AppendText("\r\nبرای نرم افزار آپدیت نسخه جدیدی منتشر شده است. این نسخه دانلود و جایگزین خواهد شد.\r\n");
-                wUpdater.DownloadFile("https://updates.example/AppsUpdate/main/updater.exe", "NewUpdater");
+                wUpdater.DownloadFile(ConfigurationManager.AppSettings["UpdateUrl"] + "updater.exe", "NewUpdater");
 
                 if (txtContent[3] == Get_File_Hash("NewUpdater"))
                 {
