@@ -187,8 +187,8 @@ namespace updater
                     MessageBox.Show("نسخه  جدیدتری از نرم افزار بروزرسانی منتشر شده است.\nاین نرم افزار  بروزرسانی شده و مجدد اجرا می گردد.\nلطفاً پس از اجرای مجدد برای بروزرسانی نرم افزار آموزش بررسی نمایید.", "بروزرسانی نرم افزار آپدیت کننده", MessageBoxButtons.OK);
 
                     if (File.Exists("Updater.old")) File.Delete("Updater.old");
-                    File.Move("Updater.exe", "Updater.old");
-                    File.Copy("NewUpdater", "Updater.exe");
+                    File.Move("updater.exe", "Updater.old");
+                    File.Copy("NewUpdater", "updater.exe");
 
                     Hide();
                     Application.Restart();

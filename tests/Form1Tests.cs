@@ -134,6 +134,19 @@ namespace updater.Tests
         }
 
         [Fact]
+        public void CheckDeletesNewerUpdaterNotMatchingAmUpAndKeepsItself()
+        {
+            WriteAmUp("1.0.0.0", Sha1("Release.exe"), "1.0.0.1", Sha1("Release.exe"));
+            form.Show();
+            Click("btnCheckForUpdate");
+
+            Assert.Contains(Sha1("updater.exe"), Log);
+            Assert.False(File.Exists("NewUpdater"));
+            Assert.False(File.Exists("Updater.old"));
+            Assert.True(File.Exists("updater.exe"));
+        }
+
+        [Fact]
         public void CheckStartsGoodUpdateFileAlreadyHere()
         {
             File.Copy(Path.Combine(Folder, "Release.exe"), "Amouzesh_Update.exe");
