@@ -34,6 +34,9 @@ namespace updater
             pbUpdate.Visible = true;
 
 
+            // wc keeps the handlers of the clicks before: add them once.
+            wc.DownloadProgressChanged -= wc_DownloadProgressChanged;
+            wc.DownloadFileCompleted -= Wc_DownloadFileCompleted;
             wc.DownloadProgressChanged += wc_DownloadProgressChanged;
             wc.DownloadFileCompleted += Wc_DownloadFileCompleted;
 
@@ -47,6 +50,12 @@ namespace updater
         //@ File download completed.
         private void Wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                btnGetUpdate.Enabled = true;
+                txtLog.AppendText("\r\nدانلود فایل با مشکل مواجه شد.\r\nلطفاً مجدداً تلاش نمایید.");
+                return;
+            }
             txtLog.AppendText("\r\n\r\nآپدیت دانلود شد.\r\n در حال بررسی صحت فایل .... \r\nلطفاً تا اتمام عملیات منتظر بمانید.");
             if (txtContent[1] == Get_File_Hash("Amouzesh_Update.exe"))
             {
@@ -129,7 +138,11 @@ namespace updater
             ServicePointManager.Expect100Continue = true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            wUpdate.DownloadFile(ConfigurationManager.AppSettings["UpdateUrl"] + "AmUp", "VerInfo.txt");
+            try
+            {
+                wUpdate.DownloadFile(ConfigurationManager.AppSettings["UpdateUrl"] + "AmUp", "VerInfo.txt");
+            }
+            catch (WebException) { File.Delete("VerInfo.txt"); }
 
             FileInfo fiVerTxt = new FileInfo("VerInfo.txt");
 
@@ -180,9 +193,13 @@ namespace updater
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 txtLog.AppendText("\r\nبرای نرم افزار آپدیت نسخه جدیدی منتشر شده است. این نسخه دانلود و جایگزین خواهد شد.\r\n");
-                wUpdater.DownloadFile(ConfigurationManager.AppSettings["UpdateUrl"] + "updater.exe", "NewUpdater");
+                try
+                {
+                    wUpdater.DownloadFile(ConfigurationManager.AppSettings["UpdateUrl"] + "updater.exe", "NewUpdater");
+                }
+                catch (WebException) { File.Delete("NewUpdater"); }
 
-                if (txtContent[3] == Get_File_Hash("NewUpdater"))
+                if (File.Exists("NewUpdater") && txtContent[3] == Get_File_Hash("NewUpdater"))
                 {
                     MessageBox.Show("نسخه  جدیدتری از نرم افزار بروزرسانی منتشر شده است.\nاین نرم افزار  بروزرسانی شده و مجدد اجرا می گردد.\nلطفاً پس از اجرای مجدد برای بروزرسانی نرم افزار آموزش بررسی نمایید.", "بروزرسانی نرم افزار آپدیت کننده", MessageBoxButtons.OK);
 

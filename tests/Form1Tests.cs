@@ -124,10 +124,15 @@ namespace updater.Tests
         }
 
         [Fact]
-        public void CheckWithEmptyAmUpSaysInformationNotValid()
+        public void CheckWithEmptyOrMissingAmUpSaysInformationNotValid()
         {
             WriteAmUp();
             form.Show();
+            Click("btnCheckForUpdate");
+
+            Assert.Contains("اطلاعات دریافتی معتبر نیست.", Log);
+
+            File.Delete(Path.Combine(Folder, "AmUp"));
             Click("btnCheckForUpdate");
 
             Assert.Contains("اطلاعات دریافتی معتبر نیست.", Log);
@@ -143,6 +148,12 @@ namespace updater.Tests
             Assert.Contains(Sha1("updater.exe"), Log);
             Assert.False(File.Exists("NewUpdater"));
             Assert.False(File.Exists("Updater.old"));
+            Assert.True(File.Exists("updater.exe"));
+
+            File.Delete(Path.Combine(Folder, "updater.exe"));
+            Click("btnCheckForUpdate");
+
+            Assert.False(File.Exists("NewUpdater"));
             Assert.True(File.Exists("updater.exe"));
         }
 
@@ -181,6 +192,26 @@ namespace updater.Tests
 
             WaitFor(() => Log.Contains("فایل دانلود شده نامعتبر است."));
             Assert.Equal("1.0.0.0", AmouzeshVersion());
+
+            // Tried again, the download is checked once.
+            Click("btnCheckForUpdate");
+            Click("btnGetUpdate");
+
+            WaitFor(() => Log.Contains("فایل دانلود شده نامعتبر است."));
+            Assert.Equal(Log.IndexOf("فایل دانلود شده نامعتبر است."), Log.LastIndexOf("فایل دانلود شده نامعتبر است."));
+        }
+
+        [Fact]
+        public void GetWithDownloadFailingSaysSoAndChecksNothing()
+        {
+            WriteAmUp("1.1.0.0", Sha1("Release.exe"), "1.0.0.0", Sha1("updater.exe"));
+            File.Delete(Path.Combine(Folder, "Release.exe"));
+            form.Show();
+            Click("btnCheckForUpdate");
+            Click("btnGetUpdate");
+
+            WaitFor(() => Log.Contains("دانلود فایل با مشکل مواجه شد."));
+            Assert.DoesNotContain("آپدیت دانلود شد.", Log);
         }
     }
 }
