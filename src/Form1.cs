@@ -143,6 +143,7 @@ namespace updater
                 wUpdate.DownloadFile(ConfigurationManager.AppSettings["UpdateUrl"] + "AmUp", "VerInfo.txt");
             }
             catch (WebException) { File.Delete("VerInfo.txt"); }
+            wUpdate.Dispose();
 
             FileInfo fiVerTxt = new FileInfo("VerInfo.txt");
 
@@ -198,6 +199,7 @@ namespace updater
                     wUpdater.DownloadFile(ConfigurationManager.AppSettings["UpdateUrl"] + "updater.exe", "NewUpdater");
                 }
                 catch (WebException) { File.Delete("NewUpdater"); }
+                wUpdater.Dispose();
 
                 if (File.Exists("NewUpdater") && txtContent[3] == Get_File_Hash("NewUpdater"))
                 {
@@ -209,6 +211,7 @@ namespace updater
 
                     Hide();
                     Application.Restart();
+                    return;
                 }
                 else
                 {
