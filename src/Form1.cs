@@ -124,10 +124,10 @@ namespace updater
             pbUpdate.Value = 0;
 
             // Local variables
-            string localVession = "";       // Build Updater version
+            string localVersion = "";
             string serverVersion = "";      // Amouzesh version
             string serverUpdaterVersion = "";   //  Update App Version
-            string localHash = "";
+            string localUpdaterVersion = "";   // Build Updater version
 
             txtLog.Text += "دریافت اطلاعات از اینترنت\r\n";
 
@@ -166,24 +166,24 @@ namespace updater
             // get app version from main app
             FileVersionInfo fvi = FileVersionInfo.GetVersionInfo("Amouzesh.exe");
 
-            localVession = fvi.FileVersion.ToString();
+            localVersion = fvi.FileVersion;
 
             // Get Updater version
             FileVersionInfo updaterVersion = FileVersionInfo.GetVersionInfo("updater.exe");
 
-            localHash = updaterVersion.FileVersion.ToString();
+            localUpdaterVersion = updaterVersion.FileVersion;
 
 
-            txtLog.Text += "نسخه نرم‌افزار فعلی : " + localVession + "\r\n";
+            txtLog.Text += "نسخه نرم‌افزار فعلی : " + localVersion + "\r\n";
             txtLog.Text += "نسخه نرم‌افزار سرور : " + serverVersion + "\r\n";
 
             // String converted to Build version.
-            Version iLocalVesion = new Version(localVession);
+            Version iLocalVersion = new Version(localVersion);
             Version iServerVersion = new Version(serverVersion);
             Version iServerUpdaterVersion = new Version(serverUpdaterVersion);
-            Version iLocalHash = new Version(localHash);
+            Version iLocalUpdaterVersion = new Version(localUpdaterVersion);
 
-            if (iLocalHash.CompareTo(iServerUpdaterVersion) < 0)
+            if (iLocalUpdaterVersion.CompareTo(iServerUpdaterVersion) < 0)
             {
                 // Separate updater.
 
@@ -219,7 +219,7 @@ namespace updater
                 }
             }   // End of update Updater.
 
-            if (iLocalVesion.CompareTo(iServerVersion) < 0)
+            if (iLocalVersion.CompareTo(iServerVersion) < 0)
             {
                 // Build version latest.
                 txtLog.AppendText("\r\nنسخه جدیدتری از نرم‌افزار منتشر شده است.\r\n می‌توانید آنرا نصب نمایید ...\r\n");
@@ -229,8 +229,7 @@ namespace updater
                 if (File.Exists("Amouzesh_Update.exe"))
                 {
                     txtLog.AppendText("\r\nیک نسخه از فایل آپدیت روی سیستم شما موجود می باشد\r\nبررسی صحت فایل موجود ...");
-                    string dwnSha1 = Get_File_Hash("Amouzesh_Update.exe");
-                    if (txtContent[1] == dwnSha1)
+                    if (txtContent[1] == Get_File_Hash("Amouzesh_Update.exe"))
                     {
                         txtLog.AppendText("\r\nفایل آپدیت دانلود شده معتبر است.\r\nلطفاً تا پایان بروزرسانی منتظر بمانید.");
                         btnGetUpdate.Enabled = false;
